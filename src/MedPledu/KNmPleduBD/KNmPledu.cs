@@ -1,0 +1,577 @@
+using KactusDiscovery;
+using System;
+using System.Runtime.InteropServices;
+using KNmPleduBD.ServiceReference;
+using System.ServiceModel;
+
+namespace KNmPleduBD
+{
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    [ProgId("KNmPleduBD.KNmPledu")]
+    [Guid("8C5EF515-74C8-4F7F-8DF5-2D8D8C351B03")]
+    [ComVisible(true)]
+    public class KNmPledu : IKNmPledu, Midas.IAppServer, IDisposable
+
+
+    {
+        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+
+        public KNmPledu()
+        {
+
+        }
+
+        IAppServerService com;
+        object g_data_in, g_data_out;
+        string g_Txterror, g_valueA, g_valueB;
+
+        void InicializaServer()
+        {
+            Set_Appserver(g_valueA, g_valueB);
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            {
+                throw new System.Runtime.InteropServices.COMException(g_Txterror);
+            }
+        }
+
+        public void Set_Appserver(string valueA, string valueB)
+        {
+
+            g_valueA = valueA;
+            g_valueB = valueB;
+
+            com = (IAppServerService)new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+        }
+
+        private void OnChannelFaulted(object sender, EventArgs e)
+        {
+
+        }
+
+        public void Dispose()
+        {
+
+            if (com != null)
+            {
+                IClientChannel channel = (IClientChannel)com;
+                if (channel.State == CommunicationState.Faulted)
+                {
+                    channel.Abort();
+                }
+                else
+                {
+                    channel.Close();
+                }
+            }
+
+        }
+
+
+
+        #region Implementación de la Interface
+
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            try
+            {
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
+                {
+                    return DBNull.Value;
+                }
+                else
+                {
+                    return result;
+                }
+            }
+
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                InicializaServer();
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
+                {
+                    return DBNull.Value;
+                }
+                else
+                {
+                    return result;
+                }
+            }
+            catch (TimeoutException ex)
+            {
+                InicializaServer();
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
+                {
+                    return DBNull.Value;
+                }
+                else
+                {
+                    return result;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            if (CommandText == null)
+            {
+                CommandText = "";
+            }
+            if (Params == DBNull.Value)
+            {
+                Params = "";
+            }
+            object[] parametros;
+            if (Params is object[] && !(Params is DBNull))
+            {
+                parametros = (object[])Params;
+            }
+            else
+            {
+                parametros = new object[] { Params };
+            }
+            try
+            {
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
+                Params = "";
+                return result;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                InicializaServer();
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
+                Params = "";
+                return result;
+            }
+            catch (TimeoutException ex)
+            {
+                InicializaServer();
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
+                Params = "";
+                return result;
+
+            }
+            catch (Exception ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] parametros;
+            if (!(Data is DBNull))
+            {
+                parametros = (object[])Data;
+            }
+            else
+            {
+                parametros = new object[] { "" };
+            }
+            try
+            {
+                return com.AS_DataRequest(ProviderName, parametros);
+            }
+
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                InicializaServer();
+                return com.AS_DataRequest(ProviderName, parametros);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+                return com.AS_GetProviderNames();
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                InicializaServer();
+                return com.AS_GetProviderNames();
+            }
+            catch (TimeoutException ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+
+
+
+        }
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+            try
+            {
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                InicializaServer();
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+
+        }
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+            try
+            {
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                InicializaServer();
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+
+        }
+
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+            try
+            {
+                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+            }
+
+        }
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            object[] pOO;
+            int result;
+            try
+            {
+                g_data_in = p_data_in;
+                object[] array = (object[])p_data_in;
+                result = com.ProgramLogin(array, out pOO, out p_txtError);
+                p_data_out = pOO;
+                return result;
+            }
+
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (TimeoutException ex)
+            {
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.Message);
+            }
+        }
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] array;
+            if (pDataIN is DBNull)
+            {
+                array = new object[] { "" };
+            }
+            else
+            {
+                array = (object[])pDataIN;
+            }
+            try
+            {
+                var result = com.Generic(array, out var array2);
+                pDataOUT = array2;
+                return result;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+
+        }
+
+        public DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                return com.BuscarFechaServidor();
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+
+        }
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                com.ActualizarSalidas(pStCodProg);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+
+        }
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+
+            try
+            {
+                object[] array = (object[])pArrPrograma;
+                com.BuscarPathProgramaArreglo(array, pStParams, pStTipUsua, pStCodUsua, out var array2);
+                pDataOUT = array2;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                object[] array = (object[])pDataIN;
+                return com.GenerarRMT(array);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+                object[] array = (object[])pDataIN;
+                com.AsignaEmpresa(array);
+            }
+
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            try
+            {
+                object[] array = (object[])pDataIN;
+                var result = com.EjecutarSQL(array, out var array2, out pStError);
+                pDataOUT = array2;
+                return result;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                InicializaServer();
+                object[] array3 = (object[])pDataIN;
+                var result = com.EjecutarSQL(array3, out var array4, out pStError);
+                pDataOUT = array4;
+                return result;
+            }
+            catch (TimeoutException ex)
+            {
+                InicializaServer();
+                object[] array5 = (object[])pDataIN;
+                var result = com.EjecutarSQL(array5, out var array6, out pStError);
+                pDataOUT = array6;
+                return result;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+
+        }
+        #endregion
+    }
+}
