@@ -1,0 +1,16 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    public class ServiceWrapper<T>
+    {
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress(string.Format("net.tcp://{0}/{1}", valueA, valueB)));
+            Channel = factory.CreateChannel();
+        }
+
+        public T Channel { get; private set; }
+    }
+}
