@@ -33,6 +33,12 @@ namespace KNmPleduBD.Tests
             host.Close();
         }
 
+        void ReiniciarServidor()
+        {
+            host.Close();
+            host = KactusServer.Program.Iniciar(direccion, Servicio);
+        }
+
         void Ingresar()
         {
             object datos;
@@ -186,13 +192,17 @@ namespace KNmPleduBD.Tests
             Ingresar();
             Sql("create table reconexion(a int)");
             Sql("insert into reconexion values (1)");
-            host.Close();
-            host = KactusServer.Program.Iniciar(direccion, Servicio);
+            ReiniciarServidor();
             int recs;
             object parametros = DBNull.Value;
             Assert.Equal(1, ((object[])pledu.AS_GetRecords("reconexion", -1, out recs, 0, "", ref parametros, ref owner)).Length);
-            host.Close();
-            host = KactusServer.Program.Iniciar(direccion, Servicio);
+            // Una escritura sin respuesta no se envía de nuevo: se abre la sesión y se informa el error.
+            object datos;
+            string error;
+            ReiniciarServidor();
+            Assert.Throws<COMException>(() => pledu.EjecutarSQL(new object[] { "insert into reconexion values (2)" }, out datos, out error));
+            ReiniciarServidor();
+            Assert.Throws<COMException>(() => pledu.AS_ApplyUpdates("reconexion", new object[] { new object[] { 3 } }, 0, out recs, ref owner));
             Assert.Equal(new object[] { new object[] { 1 } }, Sql("select * from reconexion"));
         }
 

@@ -106,15 +106,7 @@ namespace KNmPleduBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return result;
-                }
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -561,10 +553,7 @@ namespace KNmPleduBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] array5 = (object[])pDataIN;
-                var result = com.EjecutarSQL(array5, out var array6, out pStError);
-                pDataOUT = array6;
-                return result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
