@@ -63,6 +63,9 @@ namespace KNmPleduBD.Tests
             Assert.Contains("Usuario vacío", error);
             Assert.Equal(0, pledu.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
             Assert.Equal(new object[] { "ana" }, datos);
+            ReiniciarServidor();
+            Assert.Equal(1, pledu.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]
