@@ -22,7 +22,7 @@ namespace KactusServer
         public static ServiceHost Iniciar(string address, string service)
         {
             var host = new ServiceHost(typeof(Servicio));
-            var endpoint = host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None),
+            var endpoint = host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.Transport),
                 string.Format("net.tcp://{0}/{1}", address, service));
             OperationKnownTypesBehavior.Apply(endpoint.Contract);
             host.Open();

@@ -10,7 +10,7 @@ namespace KactusDiscovery
     {
         public ServiceWrapper(string valueA, string valueB)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress(string.Format("net.tcp://{0}/{1}", valueA, valueB)));
             OperationKnownTypesBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
