@@ -23,24 +23,24 @@ namespace KNmPleduBD
 
         IAppServerService com;
         object g_data_in, g_data_out;
-        string g_Txterror, g_valueA, g_valueB;
+        string g_Txterror, g_direccion, g_servicio;
 
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_direccion, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string direccion, string servicio)
         {
 
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_direccion = direccion;
+            g_servicio = servicio;
 
-            com = (IAppServerService)new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            com = (IAppServerService)new ServiceWrapper<IAppServerService>(direccion, servicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -8,10 +8,10 @@ namespace KactusDiscovery
 {
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string direccion, string servicio)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
-                new EndpointAddress(string.Format("net.tcp://{0}/{1}", valueA, valueB)));
+                new EndpointAddress(string.Format("net.tcp://{0}/{1}", direccion, servicio)));
             OperationKnownTypesBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
