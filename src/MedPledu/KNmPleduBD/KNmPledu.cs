@@ -40,7 +40,7 @@ namespace KNmPleduBD
             g_direccion = direccion;
             g_servicio = servicio;
 
-            com = (IAppServerService)new ServiceWrapper<IAppServerService>(direccion, servicio).Channel;
+            com = new ServiceWrapper<IAppServerService>(direccion, servicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
