@@ -322,8 +322,7 @@ namespace KNmPleduBD
             try
             {
                 g_data_in = p_data_in;
-                object[] array = (object[])p_data_in;
-                result = com.ProgramLogin(array, out pOO, out p_txtError);
+                result = com.ProgramLogin((object[])p_data_in, out pOO, out p_txtError);
                 p_data_out = pOO;
                 return result;
             }
@@ -447,8 +446,7 @@ namespace KNmPleduBD
 
             try
             {
-                object[] array = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(array, pStParams, pStTipUsua, pStCodUsua, out var array2);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out var array2);
                 pDataOUT = array2;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -475,8 +473,7 @@ namespace KNmPleduBD
         {
             try
             {
-                object[] array = (object[])pDataIN;
-                return com.GenerarRMT(array);
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -502,8 +499,7 @@ namespace KNmPleduBD
         {
             try
             {
-                object[] array = (object[])pDataIN;
-                com.AsignaEmpresa(array);
+                com.AsignaEmpresa((object[])pDataIN);
             }
 
             catch (System.ServiceModel.FaultException ex)
@@ -532,8 +528,7 @@ namespace KNmPleduBD
         {
             try
             {
-                object[] array = (object[])pDataIN;
-                var result = com.EjecutarSQL(array, out var array2, out pStError);
+                var result = com.EjecutarSQL((object[])pDataIN, out var array2, out pStError);
                 pDataOUT = array2;
                 return result;
             }
@@ -545,8 +540,7 @@ namespace KNmPleduBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object[] array3 = (object[])pDataIN;
-                var result = com.EjecutarSQL(array3, out var array4, out pStError);
+                var result = com.EjecutarSQL((object[])pDataIN, out var array4, out pStError);
                 pDataOUT = array4;
                 return result;
             }
