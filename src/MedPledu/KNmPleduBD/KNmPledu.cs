@@ -317,13 +317,13 @@ namespace KNmPleduBD
         }
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
-            object[] pOO;
+            object[] salida;
             int result;
             try
             {
                 g_data_in = p_data_in;
-                result = com.ProgramLogin((object[])p_data_in, out pOO, out p_txtError);
-                p_data_out = pOO;
+                result = com.ProgramLogin((object[])p_data_in, out salida, out p_txtError);
+                p_data_out = salida;
                 return result;
             }
 
@@ -351,19 +351,19 @@ namespace KNmPleduBD
         }
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] array;
+            object[] parametros;
             if (pDataIN is DBNull)
             {
-                array = new object[] { "" };
+                parametros = new object[] { "" };
             }
             else
             {
-                array = (object[])pDataIN;
+                parametros = (object[])pDataIN;
             }
             try
             {
-                var result = com.Generic(array, out var array2);
-                pDataOUT = array2;
+                var result = com.Generic(parametros, out var salida);
+                pDataOUT = salida;
                 return result;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -446,8 +446,8 @@ namespace KNmPleduBD
 
             try
             {
-                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out var array2);
-                pDataOUT = array2;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out var salida);
+                pDataOUT = salida;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -528,8 +528,8 @@ namespace KNmPleduBD
         {
             try
             {
-                var result = com.EjecutarSQL((object[])pDataIN, out var array2, out pStError);
-                pDataOUT = array2;
+                var result = com.EjecutarSQL((object[])pDataIN, out var salida, out pStError);
+                pDataOUT = salida;
                 return result;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -540,8 +540,8 @@ namespace KNmPleduBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                var result = com.EjecutarSQL((object[])pDataIN, out var array4, out pStError);
-                pDataOUT = array4;
+                var result = com.EjecutarSQL((object[])pDataIN, out var salida, out pStError);
+                pDataOUT = salida;
                 return result;
             }
             catch (TimeoutException ex)
